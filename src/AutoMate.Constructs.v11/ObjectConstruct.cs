@@ -2,11 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
-using System.Reflection;
+using System.Runtime.Serialization;
 using System.Xml.Serialization;
 
 namespace AutoMate.Constructs.v11
 {
+    [KnownType("GetKnownTypes")]
     public class ObjectConstruct
     {
         #region Variables
@@ -34,7 +35,7 @@ namespace AutoMate.Constructs.v11
         private static Dictionary<Type, XmlSerializer> s_Serializers = new Dictionary<Type, XmlSerializer>();
 
         // Every construct that a member typed as its base may hold, for the XML files and for WCF alike.
-        public static Type[] GetKnownTypes(ICustomAttributeProvider Provider)
+        public static Type[] GetKnownTypes()
         {
             return new Type[] { typeof(AutomationConstruct), typeof(WorkFlowConstruct), typeof(WorkFlowItemConstruct), typeof(WorkFlowTriggerConstruct),
                 typeof(WorkFlowConditionConstruct), typeof(WorkFlowWaitConstruct), typeof(WorkFlowJoinerConstruct), typeof(WorkFlowCommentConstruct),
@@ -47,7 +48,7 @@ namespace AutoMate.Constructs.v11
             lock (s_Serializers)
             {
                 if (!s_Serializers.ContainsKey(this.GetType()))
-                    s_Serializers.Add(this.GetType(), new XmlSerializer(this.GetType(), GetKnownTypes(null)));
+                    s_Serializers.Add(this.GetType(), new XmlSerializer(this.GetType(), GetKnownTypes()));
                 return s_Serializers[this.GetType()];
             }
         }

@@ -6,7 +6,6 @@ namespace AutoMate.Messages.WCF
     // The AutoMate server's management contract. A "...Request" is answered at once; a "...RequestAsync"
     // is one-way, and the server answers it, where it answers at all, through the callback contract.
     [ServiceContract(CallbackContract = typeof(IManagementServiceCallback), SessionMode = SessionMode.Required)]
-    [ServiceKnownType("GetKnownTypes", typeof(ObjectConstruct))]
     public interface IManagementService
     {
         #region Requests
@@ -68,7 +67,6 @@ namespace AutoMate.Messages.WCF
         #endregion
     }
 
-    [ServiceKnownType("GetKnownTypes", typeof(ObjectConstruct))]
     public interface IManagementServiceCallback
     {
         [OperationContract(IsOneWay = true)]

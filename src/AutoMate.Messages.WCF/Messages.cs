@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using AutoMate.Constructs.v11;
 
 namespace AutoMate.Messages.WCF
@@ -17,8 +18,13 @@ namespace AutoMate.Messages.WCF
         UnsubscribeForChild
     }
 
+    [KnownType("GetKnownTypes")]
     public class RequestMessage
     {
+        public static Type[] GetKnownTypes()
+        {
+            return ObjectConstruct.GetKnownTypes();
+        }
         protected string m_ID = Guid.NewGuid().ToString("B").ToUpper();
         public string ID
         {
@@ -27,8 +33,13 @@ namespace AutoMate.Messages.WCF
         }
     }
 
+    [KnownType("GetKnownTypes")]
     public class ResponseMessage
     {
+        public static Type[] GetKnownTypes()
+        {
+            return ObjectConstruct.GetKnownTypes();
+        }
         protected string m_RequestID;
         public string RequestID
         {
