@@ -7,6 +7,7 @@ using System.Reflection;
 using System.ServiceModel;
 using System.Threading;
 using System.Windows.Forms;
+using AutoMate.Constructs.v11;
 using AutoMate.Server;
 using Xunit;
 
@@ -19,6 +20,8 @@ namespace AutoMate.WFD.Managers.Tests
     {
         public const string Username = "designer";
         public const string Password = "secret";
+        public const string TaskFolderID = "{E893A7FD-2758-4315-9181-93F8728332E5}";
+        public const string WorkflowFolderID = "{589D12C2-1282-4466-B7E3-FE547509AF31}";
         public ServiceHost Host;
         public ManagementService Server;
         public OperationManager Manager;
@@ -47,6 +50,12 @@ namespace AutoMate.WFD.Managers.Tests
             }
             else
                 Manager.EstablishConnection("127.0.0.1:" + port, Username, SignInPassword);
+        }
+        // A construct that the server holds from the start.
+        public T Hold<T>(T Construct) where T : AutomationConstruct
+        {
+            Server.Constructs.Add(Construct.ID, Construct);
+            return Construct;
         }
         public void Dispose()
         {
