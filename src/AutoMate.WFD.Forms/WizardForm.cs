@@ -8,6 +8,8 @@ namespace AutoMate.WFD.Forms
     {
         #region Variables
         protected TreeView m_TreeView;
+        // Mono forgets the tree's selection when the dialog closes: the chosen node is kept as it is chosen.
+        protected TreeNode m_ChosenNode;
 
         protected TreeNode m_RootNode;
         public TreeNode RootNode
@@ -34,6 +36,11 @@ namespace AutoMate.WFD.Forms
             this.Text = "Select Existing";
             m_TreeView = AddField("Existing items", new TreeView());
             m_TreeView.Height = 180;
+            m_TreeView.AfterSelect += new TreeViewEventHandler(TreeView_AfterSelect);
+        }
+        private void TreeView_AfterSelect(object sender, TreeViewEventArgs e)
+        {
+            m_ChosenNode = e.Node;
         }
         public void BindData()
         {
@@ -44,7 +51,7 @@ namespace AutoMate.WFD.Forms
         }
         public void UnbindData()
         {
-            m_AssignedConstructInfo = m_TreeView.SelectedNode == null ? null : m_TreeView.SelectedNode.Tag as AutomationObjectInfoConstruct;
+            m_AssignedConstructInfo = m_ChosenNode == null ? null : m_ChosenNode.Tag as AutomationObjectInfoConstruct;
         }
     }
 }
