@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using AutoMate.Utilities.v11;
 
 namespace AutoMate.Constructs.v11
 {
@@ -208,15 +209,14 @@ namespace AutoMate.Constructs.v11
             if (!File.Exists(pathAndName))
                 return;
 
-            WFDDesktopUserPrefsConstruct prefs = (WFDDesktopUserPrefsConstruct)DeserializeFromXml(File.ReadAllText(pathAndName));
+            WFDDesktopUserPrefsConstruct prefs = (WFDDesktopUserPrefsConstruct)DeserializeFromXml(FileUtilities.ReadAllText(pathAndName));
             m_ID = prefs.ID;
             m_Name = prefs.Name;
             m_ShowGrid = prefs.ShowGrid;
         }
         public void Save(string PathAndName)
         {
-            Directory.CreateDirectory(System.IO.Path.GetDirectoryName(PathAndName));
-            File.WriteAllText(PathAndName, SerializeToXml());
+            FileUtilities.WriteAllText(PathAndName, SerializeToXml());
         }
         #endregion
     }

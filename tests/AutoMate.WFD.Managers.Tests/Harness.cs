@@ -43,13 +43,9 @@ namespace AutoMate.WFD.Managers.Tests
             Manager.Parent = new Form();
             Manager.Init();
             Manager.TreeContentsReloaded += delegate { Reloads++; };
+            Manager.EstablishConnection("127.0.0.1:" + port, Username, SignInPassword);
             if (SignInPassword == Password)
-            {
-                Manager.EstablishConnection("127.0.0.1:" + port, Username, SignInPassword);
                 WaitFor(() => Reloads >= 2);
-            }
-            else
-                Manager.EstablishConnection("127.0.0.1:" + port, Username, SignInPassword);
         }
         // A construct that the server holds from the start.
         public T Hold<T>(T Construct) where T : AutomationConstruct
