@@ -7,6 +7,8 @@ namespace AutoMate.SMC.GUI
     {
         ObjectConstruct CurrentConstruct { get; }
         WorkFlowItemConstruct CurrentWorkflowItem { get; }
+        AutomationConstruct FetchCurrentConstruct();
+        AutomationConstruct ModifyConstruct(AutomationConstruct Construct, ActionType Action);
         void RaiseShowPropertyPanelRequested(PropertyUCBase Panel);
         void AcceptChangesToCurrentTriggers();
         void SendCurrentTriggersChanges();

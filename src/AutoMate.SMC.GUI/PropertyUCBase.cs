@@ -48,7 +48,7 @@ namespace AutoMate.SMC.GUI
         }
         protected virtual ObjectConstruct GetConstruct()
         {
-            return m_OperationManager.CurrentConstruct;
+            return m_OperationManager.FetchCurrentConstruct();
         }
         public override void BindData()
         {
@@ -130,6 +130,10 @@ namespace AutoMate.SMC.GUI
                 object value = property.PropertyType.IsEnum ? Enum.Parse(property.PropertyType, field.Value.Text) : Convert.ChangeType(field.Value.Text, property.PropertyType);
                 property.SetValue(m_Construct, value, null);
             }
+            // A construct that the server holds goes back to it; a new one or a workflow item stays local.
+            AutomationConstruct construct = m_Construct as AutomationConstruct;
+            if (construct != null && construct.ConstructAction == ActionType.Edit)
+                m_OperationManager.ModifyConstruct(construct, ActionType.Edit);
             if (UpdateClicked != null)
                 UpdateClicked();
         }

@@ -164,6 +164,67 @@ namespace AutoMate.SMC.Managers
             if (Callback != null)
                 Callback(CurrentConstruct);
         }
+        // The construct that CurrentConstructInfo names, as the server holds it.
+        public AutomationConstruct FetchCurrentConstruct()
+        {
+            AutomationConstruct construct = new TriggerConstruct();
+            if (m_CurrentConstructInfo.AutomationObjectType == ConstructType.Workflow)
+                construct = new WorkFlowConstruct();
+            else if (m_CurrentConstructInfo.AutomationObjectType == ConstructType.Task)
+                construct = new TaskConstruct();
+            else if (m_CurrentConstructInfo.AutomationObjectType == ConstructType.Process)
+                construct = new ProcessConstruct();
+            construct.ID = m_CurrentConstructInfo.ID;
+            return ModifyConstruct(construct, ActionType.Fetch);
+        }
+        // Fetches a construct, or sends an edited one back, at once with the Modify request of its kind; gives the server's copy.
+        public AutomationConstruct ModifyConstruct(AutomationConstruct Construct, ActionType Action)
+        {
+            if (Construct is WorkFlowConstruct)
+            {
+                ModifyWorkflowRequestMessage request = new ModifyWorkflowRequestMessage();
+                request.Action = Action;
+                request.Workflow = (WorkFlowConstruct)Construct;
+                RecordSentMessage(request);
+                ModifyWorkflowResponseMessage response = m_ManagementProxy.ModifyWorkflowRequest(request, m_SessionID);
+                StoreResponse(response, response.Workflow);
+                return response.Workflow;
+            }
+            else if (Construct is TaskConstruct)
+            {
+                ModifyTaskRequestMessage request = new ModifyTaskRequestMessage();
+                request.Action = Action;
+                request.Task = (TaskConstruct)Construct;
+                RecordSentMessage(request);
+                ModifyTaskResponseMessage response = m_ManagementProxy.ModifyTaskRequest(request, m_SessionID);
+                StoreResponse(response, response.Task);
+                return response.Task;
+            }
+            else if (Construct is ProcessConstruct)
+            {
+                ModifyProcessRequestMessage request = new ModifyProcessRequestMessage();
+                request.Action = Action;
+                request.Process = (ProcessConstruct)Construct;
+                RecordSentMessage(request);
+                ModifyProcessResponseMessage response = m_ManagementProxy.ModifyProcessRequest(request, m_SessionID);
+                StoreResponse(response, response.Process);
+                return response.Process;
+            }
+            else
+            {
+                ModifyTriggerRequestMessage request = new ModifyTriggerRequestMessage();
+                request.Action = Action;
+                request.Trigger = (TriggerConstruct)Construct;
+                if (Construct is EmailTriggerConstruct)
+                    SecureEmailTrigger(Construct as EmailTriggerConstruct, false);
+                RecordSentMessage(request);
+                ModifyTriggerResponseMessage response = m_ManagementProxy.ModifyTriggerRequest(request, m_SessionID);
+                StoreResponse(response, response.Trigger);
+                if (response.Trigger is EmailTriggerConstruct)
+                    SecureEmailTrigger(response.Trigger as EmailTriggerConstruct, true);
+                return response.Trigger;
+            }
+        }
         public bool ValidateItemOperation(string ItemID, ItemPermissionType PermissionType)
         {
             ValidateItemOperationRequestMessage request = new ValidateItemOperationRequestMessage();

@@ -16,6 +16,7 @@ namespace AutoMate.WFD.Forms
             m_NameBox = AddField("Name", new TextBox());
             m_ValueBox = AddField("Initial value", new TextBox());
             m_DescriptionBox = AddField("Description", new TextBox());
+            m_OKButton.DialogResult = DialogResult.None;
             m_OKButton.Click += new EventHandler(OKButton_Click);
         }
         public void BindData()
@@ -36,8 +37,8 @@ namespace AutoMate.WFD.Forms
         private void OKButton_Click(object sender, EventArgs e)
         {
             VariableConstruct variable = m_OperationManager.CurrentVariable;
-            if (m_OperationManager.CheckForVariableNameConflict(variable, m_NameBox.Text, variable.DataType))
-                this.DialogResult = DialogResult.None;
+            if (!m_OperationManager.CheckForVariableNameConflict(variable, m_NameBox.Text, variable.DataType))
+                this.DialogResult = DialogResult.OK;
         }
     }
 }

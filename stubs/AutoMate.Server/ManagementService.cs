@@ -150,6 +150,12 @@ namespace AutoMate.Server
             response.Process = (ProcessConstruct)Modify(Request.Action, Request.Process);
             return Answer(Request, response, response.Process != null, NotHeld);
         }
+        public ModifyTaskResponseMessage ModifyTaskRequest(ModifyTaskRequestMessage Request, string SessionID)
+        {
+            ModifyTaskResponseMessage response = new ModifyTaskResponseMessage();
+            response.Task = (TaskConstruct)Modify(Request.Action, Request.Task);
+            return Answer(Request, response, response.Task != null, NotHeld);
+        }
         public ModifyWorkflowResponseMessage ModifyWorkflowRequest(ModifyWorkflowRequestMessage Request, string SessionID)
         {
             ModifyWorkflowResponseMessage response = new ModifyWorkflowResponseMessage();
@@ -267,9 +273,7 @@ namespace AutoMate.Server
         }
         public void ModifyTaskRequestAsync(ModifyTaskRequestMessage Request, string SessionID)
         {
-            ModifyTaskResponseMessage response = new ModifyTaskResponseMessage();
-            response.Task = (TaskConstruct)Modify(Request.Action, Request.Task);
-            Session(SessionID).ModifyTaskResponseAsync(Answer(Request, response, response.Task != null, NotHeld));
+            Session(SessionID).ModifyTaskResponseAsync(ModifyTaskRequest(Request, SessionID));
         }
         public void ModifyWorkflowRequestAsync(ModifyWorkflowRequestMessage Request, string SessionID)
         {

@@ -2,6 +2,7 @@
 // Usage: AutoMate.Server.exe PORT USERNAME PASSWORD
 using System;
 using System.ServiceModel;
+using System.Threading;
 
 namespace AutoMate.Server
 {
@@ -11,9 +12,9 @@ namespace AutoMate.Server
         {
             ServiceHost host = ManagementService.Start(int.Parse(args[0]), args[1], args[2]);
             Console.WriteLine("AutoMate server stand-in listening on {0}", host.Description.Endpoints[0].Address);
-            Console.WriteLine("Press Enter to stop.");
-            Console.ReadLine();
-            host.Abort();
+            Console.WriteLine("Runs until it is stopped (kill %1).");
+            Thread.Sleep(Timeout.Infinite);
+            GC.KeepAlive(host);
         }
     }
 }

@@ -39,18 +39,27 @@ namespace AutoMate.WFD.Managers.Tests
                 Assert.Equal(new[] { "Total Variable 1 kept", "Items Array 1 kept", "Table Dataset 1 kept" }, workflow.Variables.ConvertAll(v => v.Name + " " + v.DataType + " " + v.InitalValue + " " + v.Description));
                 Assert.All(workflow.Variables, v => Assert.Equal(workflow.ID, v.ParentID));
 
-                string[,] refused = { { "1st", Resources.OPMAN_VARIABLEFORMTITLE, Resources.OPMAN_NAMECONFLICTERROR }, { "total", Resources.OPMAN_ARRAYFORMTITLE, Resources.OPMAN_VARIABLENAMECONFLICTERROR } };
+                string[,] refused = { { "1st", Resources.OPMAN_VARIABLEFORMTITLE, Resources.OPMAN_NAMECONFLICTERROR, "First" }, { "total", Resources.OPMAN_ARRAYFORMTITLE, Resources.OPMAN_VARIABLENAMECONFLICTERROR, "Second" } };
                 for (int i = 0; i < 2; i++)
                 {
-                    VariableConstruct current = manager.CurrentVariable;
                     List<string> box = Harness.CloseMessageBox();
-                    Fill("VariableForm", refused[i, 0]);
-                    Assert.Equal(DialogResult.Cancel, manager.ShowAddVariableForm((GlobalDataType)i));
+                    // The form stays open after a refused name, and takes the corrected one.
+                    Harness.Answer("VariableForm", delegate(Form form)
+                    {
+                        Harness.Find<TextBox>(form)[0].Text = refused[i, 0];
+                        ((Button)form.AcceptButton).PerformClick();
+                        Fill("VariableForm", refused[i, 3]);
+                    });
+                    Assert.Equal(DialogResult.OK, manager.ShowAddVariableForm((GlobalDataType)i));
                     Assert.Equal(refused[i, 1], box[0]);
                     Assert.Contains(refused[i, 2], box);
-                    Assert.Equal(3, workflow.Variables.Count);
-                    Assert.Same(current, manager.CurrentVariable);
+                    Assert.Equal(refused[i, 3], workflow.Variables[3 + i].Name);
                 }
+                VariableConstruct current = manager.CurrentVariable;
+                Harness.Answer("VariableForm", form => ((Button)form.CancelButton).PerformClick());
+                Assert.Equal(DialogResult.Cancel, manager.ShowAddVariableForm(GlobalDataType.Variable));
+                Assert.Equal(5, workflow.Variables.Count);
+                Assert.Same(current, manager.CurrentVariable);
 
                 manager.CurrentVariable = workflow.Variables[0];
                 Fill("VariableForm", "Sum");
@@ -58,7 +67,7 @@ namespace AutoMate.WFD.Managers.Tests
                 Assert.Equal("Sum", workflow.Variables[0].Name);
                 manager.RemoveAllVariables(workflow, GlobalDataType.Array);
                 manager.RemoveVariable(workflow, workflow.Variables[0]);
-                Assert.Equal("Table", Assert.Single(workflow.Variables).Name);
+                Assert.Equal(new[] { "Table", "First" }, workflow.Variables.ConvertAll(v => v.Name));
             }
         }
 
