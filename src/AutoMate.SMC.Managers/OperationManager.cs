@@ -180,15 +180,17 @@ namespace AutoMate.SMC.Managers
         // Fetches a construct, or sends an edited one back, at once with the Modify request of its kind; gives the server's copy.
         public AutomationConstruct ModifyConstruct(AutomationConstruct Construct, ActionType Action)
         {
+            ResponseMessage response = null;
+            AutomationConstruct result = null;
             if (Construct is WorkFlowConstruct)
             {
                 ModifyWorkflowRequestMessage request = new ModifyWorkflowRequestMessage();
                 request.Action = Action;
                 request.Workflow = (WorkFlowConstruct)Construct;
                 RecordSentMessage(request);
-                ModifyWorkflowResponseMessage response = m_ManagementProxy.ModifyWorkflowRequest(request, m_SessionID);
-                StoreResponse(response, response.Workflow);
-                return response.Workflow;
+                ModifyWorkflowResponseMessage workflowResponse = m_ManagementProxy.ModifyWorkflowRequest(request, m_SessionID);
+                response = workflowResponse;
+                result = workflowResponse.Workflow;
             }
             else if (Construct is TaskConstruct)
             {
@@ -196,9 +198,9 @@ namespace AutoMate.SMC.Managers
                 request.Action = Action;
                 request.Task = (TaskConstruct)Construct;
                 RecordSentMessage(request);
-                ModifyTaskResponseMessage response = m_ManagementProxy.ModifyTaskRequest(request, m_SessionID);
-                StoreResponse(response, response.Task);
-                return response.Task;
+                ModifyTaskResponseMessage taskResponse = m_ManagementProxy.ModifyTaskRequest(request, m_SessionID);
+                response = taskResponse;
+                result = taskResponse.Task;
             }
             else if (Construct is ProcessConstruct)
             {
@@ -206,9 +208,9 @@ namespace AutoMate.SMC.Managers
                 request.Action = Action;
                 request.Process = (ProcessConstruct)Construct;
                 RecordSentMessage(request);
-                ModifyProcessResponseMessage response = m_ManagementProxy.ModifyProcessRequest(request, m_SessionID);
-                StoreResponse(response, response.Process);
-                return response.Process;
+                ModifyProcessResponseMessage processResponse = m_ManagementProxy.ModifyProcessRequest(request, m_SessionID);
+                response = processResponse;
+                result = processResponse.Process;
             }
             else
             {
@@ -218,12 +220,19 @@ namespace AutoMate.SMC.Managers
                 if (Construct is EmailTriggerConstruct)
                     SecureEmailTrigger(Construct as EmailTriggerConstruct, false);
                 RecordSentMessage(request);
-                ModifyTriggerResponseMessage response = m_ManagementProxy.ModifyTriggerRequest(request, m_SessionID);
-                StoreResponse(response, response.Trigger);
-                if (response.Trigger is EmailTriggerConstruct)
-                    SecureEmailTrigger(response.Trigger as EmailTriggerConstruct, true);
-                return response.Trigger;
+                ModifyTriggerResponseMessage triggerResponse = m_ManagementProxy.ModifyTriggerRequest(request, m_SessionID);
+                response = triggerResponse;
+                result = triggerResponse.Trigger;
             }
+
+            // A fetch changes nothing on the server; an edit shows in the tree, or is reported.
+            if (Action == ActionType.Fetch)
+                ValidateIncomingMessage(response);
+            else
+                StoreResponse(response, result);
+            if (result is EmailTriggerConstruct)
+                SecureEmailTrigger(result as EmailTriggerConstruct, true);
+            return result;
         }
         public bool ValidateItemOperation(string ItemID, ItemPermissionType PermissionType)
         {
@@ -269,20 +278,11 @@ namespace AutoMate.SMC.Managers
         {
             TriggerConstruct theTrigger = new TriggerConstruct();
             theTrigger.ID = TriggerID;
-            ModifyTriggerRequestMessage request = new ModifyTriggerRequestMessage();
-            request.Action = ActionType.Fetch;
-            request.Trigger = theTrigger;
-            RecordSentMessage(request);
-            ModifyTriggerResponseMessage response = m_ManagementProxy.ModifyTriggerRequest(request, m_SessionID);
-            ValidateIncomingMessage(response);
+            AutomationConstruct trigger = ModifyConstruct(theTrigger, ActionType.Fetch);
 
             ArrayList triggers = new ArrayList();
-            if (response.Trigger != null)
-            {
-                if (response.Trigger is EmailTriggerConstruct)
-                    SecureEmailTrigger(response.Trigger as EmailTriggerConstruct, true);
-                triggers.Add(response.Trigger);
-            }
+            if (trigger != null)
+                triggers.Add(trigger);
             CurrentTriggers = triggers;
         }
         // The tree shows the current triggers as they are now.
