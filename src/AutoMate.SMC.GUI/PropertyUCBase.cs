@@ -127,7 +127,17 @@ namespace AutoMate.SMC.GUI
             foreach (KeyValuePair<string, TextBox> field in m_TextBoxes)
             {
                 PropertyInfo property = m_Construct.GetType().GetProperty(field.Key);
-                object value = property.PropertyType.IsEnum ? Enum.Parse(property.PropertyType, field.Value.Text) : Convert.ChangeType(field.Value.Text, property.PropertyType);
+                object value;
+                // Text that the property's type does not take keeps the page open and says why.
+                try
+                {
+                    value = property.PropertyType.IsEnum ? Enum.Parse(property.PropertyType, field.Value.Text) : Convert.ChangeType(field.Value.Text, property.PropertyType);
+                }
+                catch (Exception exc) when (exc is FormatException || exc is OverflowException || exc is ArgumentException)
+                {
+                    MessageBox.Show(exc.Message, field.Key, MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
+                }
                 property.SetValue(m_Construct, value, null);
             }
             // A construct that the server holds goes back to it; a new one or a workflow item stays local.

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 
@@ -120,7 +121,19 @@ namespace AutoMate.VariableEngine
         {
             using (MemoryStream stream = new MemoryStream(Convert.FromBase64String(Base64Serialization)))
             {
-                m_Catalog.AddRange((List<VariableProperties>)new BinaryFormatter().Deserialize(stream));
+                m_Catalog.AddRange((List<VariableProperties>)new BinaryFormatter { Binder = new SharedVariablesBinder() }.Deserialize(stream));
+            }
+        }
+        // Lets a shared-variables string bring back the engine's own types and plain values, and no other type that it names.
+        private class SharedVariablesBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(string.Format("{0}, {1}", typeName, assemblyName));
+                Type element = type != null && type.IsArray ? type.GetElementType() : type;
+                if (element != null && (element == typeof(List<VariableProperties>) || element.Assembly == typeof(VariableEngine).Assembly || element.IsPrimitive || element == typeof(string)))
+                    return type;
+                throw new SerializationException(typeName);
             }
         }
         #endregion

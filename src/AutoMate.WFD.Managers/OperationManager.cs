@@ -300,6 +300,7 @@ namespace AutoMate.WFD.Managers
             m_WPFHostWindow.ShowMainWindow += new PresentationWindow.ShowMainWindowDelegate(WPFHostWindow_ShowMainWindow);
             m_WPFHostWindow.HideMainWindow += new PresentationWindow.HideMainWindowDelegate(WPFHostWindow_HideMainWindow);
             m_WPFHostWindow.Activated += new EventHandler(WPFHostWindow_Activated);
+            m_WPFHostWindow.Closed += new EventHandler(WPFHostWindow_Closed);
 
             IntPtr WindowHandle = Parent.Handle;
             WindowInteropHelper window = new WindowInteropHelper(m_WPFHostWindow);
@@ -407,6 +408,13 @@ namespace AutoMate.WFD.Managers
         private void WPFHostWindow_Activated(object sender, EventArgs e)
         {
             m_WPFHostWindow.SizeToContent = SizeToContent.Manual;
+        }
+
+        // A window closed by its title bar, without Update or Cancel, answers Cancel.
+        private void WPFHostWindow_Closed(object sender, EventArgs e)
+        {
+            if (m_TriggerDialogResult == DialogResult.Abort)
+                m_TriggerDialogResult = DialogResult.Cancel;
         }
 
         void WPFHostWindow_HideMainWindow()
@@ -743,6 +751,7 @@ namespace AutoMate.WFD.Managers
                         string title = Resources.OPMAN_SELECTEXISTINGFORMERRORTITLE;
                         string msg = Resources.OPMAN_SELECTEXISTINGFORMERRORMESSAGE;
                         MessageBox.Show(msg, title, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        return result;
                     }
 
                     theItem.ConstructID = constructID;
@@ -1802,15 +1811,20 @@ namespace AutoMate.WFD.Managers
             if (theWorkflow == null)
                 return false;
 
+            // Both sides leave the items' names out, on copies: an opened workflow's original XML still has them.
+            WorkFlowConstruct copy = (WorkFlowConstruct)base.CloneConstruct(theWorkflow);
+            WorkFlowConstruct originalCopy = (WorkFlowConstruct)theWorkflow.DeserializeFromXml(m_OriginalWorkflowXml[theWorkflow.ID]);
             ArrayList arr = new ArrayList();
-            arr.AddRange(theWorkflow.Items);
-            arr.AddRange(theWorkflow.Triggers);
+            arr.AddRange(copy.Items);
+            arr.AddRange(copy.Triggers);
+            arr.AddRange(originalCopy.Items);
+            arr.AddRange(originalCopy.Triggers);
             foreach (WorkFlowItemConstruct item in arr)
                 item.Name = string.Empty;
 
-            string originalWorkflowXml = m_OriginalWorkflowXml[theWorkflow.ID];
+            string originalWorkflowXml = originalCopy.SerializeToXml();
             WorkFlowConstruct originalWorkflow = m_OriginalWorkflow[theWorkflow.ID];
-            string workflowXml = theWorkflow.SerializeToXml();
+            string workflowXml = copy.SerializeToXml();
             WorkFlowConstruct loadedWorkflow = theWorkflow;
 
             if (originalWorkflowXml != workflowXml)

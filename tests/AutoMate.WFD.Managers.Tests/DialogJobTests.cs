@@ -125,6 +125,7 @@ namespace AutoMate.WFD.Managers.Tests
                     if (i == 2)
                         box = Harness.CloseMessageBox();
                     TreeNode chosen = root.Nodes[i];
+                    string expected = i == 2 ? items[i].ConstructID : ((AutomationObjectInfoConstruct)chosen.Tag).ID;
                     Harness.Answer("WizardForm", delegate(Form form)
                     {
                         TreeView tree = Harness.Find<TreeView>(form)[0];
@@ -132,7 +133,7 @@ namespace AutoMate.WFD.Managers.Tests
                         ((Button)form.AcceptButton).PerformClick();
                     });
                     Assert.Equal(DialogResult.OK, harness.Manager.ShowSelectExistingForm(items[i], root, new ImageList()));
-                    Assert.Equal(((AutomationObjectInfoConstruct)chosen.Tag).ID, items[i].ConstructID);
+                    Assert.Equal(expected, items[i].ConstructID);
                 }
                 Assert.Equal(TriggerType.Window, ((WorkFlowTriggerConstruct)items[1]).TriggerType);
                 Assert.Equal(new[] { Resources.OPMAN_SELECTEXISTINGFORMERRORTITLE, Resources.OPMAN_SELECTEXISTINGFORMERRORMESSAGE }, box.GetRange(0, 2));

@@ -1,8 +1,10 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization;
 using AutoMate.Constructs.v11;
 using AutoMate.Server;
 using AutoMate.SMC.Managers;
+using AutoMate.VariableEngine;
 using Xunit;
 
 namespace AutoMate.WFD.Managers.Tests
@@ -82,6 +84,7 @@ namespace AutoMate.WFD.Managers.Tests
             using (Harness harness = new Harness())
             {
                 WorkFlowConstruct workflow = Build(harness.Manager);
+                workflow.Items[0].Name = "Backup";
                 string file = Path.Combine(InfoManager.GetUsersTempPath(), "workflow.xml");
                 File.WriteAllText(file, workflow.SerializeToXml());
                 WorkFlowConstruct opened = harness.Manager.OpenWorkflow(file);
@@ -89,6 +92,7 @@ namespace AutoMate.WFD.Managers.Tests
                 Assert.Equal(workflow.Items.ConvertAll(item => item.ID), opened.Items.ConvertAll(item => item.ID));
                 Assert.Equal(ManagementService.LocalAgentID, harness.Manager.DefaultAgentID);
                 Assert.False(harness.Manager.IsWorkflowDirty(opened));
+                Assert.Equal("Backup", opened.Items[0].Name);
             }
         }
 
@@ -174,6 +178,13 @@ namespace AutoMate.WFD.Managers.Tests
                 WorkflowInstance instance = harness.Server.Instances[workflow.ID];
                 Assert.Equal(new[] { workflow.Triggers[0].ID }, instance.StartingItemIDs);
                 Assert.Equal(new[] { harness.Manager.CurrentWorkflowItem.ID }, instance.Breakpoints);
+
+                // The engine brings back its own types and plain values, and refuses any other type that a string names.
+                VariableEngine.VariableEngine engine = new VariableEngine.VariableEngine(true, 1033);
+                engine.Initialize();
+                engine.SetVariable("Version", new System.Version(1, 0), AutoMateVariableScopeType.Workflow, false);
+                string foreign = engine.SaveSharedVariablesToString();
+                Assert.Throws<SerializationException>(() => engine.LoadSharedVariablesFromString(foreign));
             }
         }
 
