@@ -210,8 +210,8 @@ namespace AutoMate.WFD.Managers
             m_WPFHostWindow.Width = 600;
             m_WPFHostWindow.Closing += new CancelEventHandler(WPFHostWindow_Closing);
             IntPtr WindowHandle = Parent.Handle;
-            WindowInteropHelper iwin32Window = new WindowInteropHelper(m_WPFHostWindow);
-            iwin32Window.Owner = WindowHandle;
+            WindowInteropHelper window = new WindowInteropHelper(m_WPFHostWindow);
+            window.Owner = WindowHandle;
             m_WPFHostWindow.ShowDialog();
             base.ShowPropertyPanelRequested -= new OperationManager.ShowPropertyPanelRequestedDelegate(OperationManager_ShowPropertyPanelRequested);
             GetRepository();
@@ -239,8 +239,8 @@ namespace AutoMate.WFD.Managers
             m_WPFHostWindow.Width = 600;
             m_WPFHostWindow.Closing += new CancelEventHandler(WPFHostWindow_Closing);
             IntPtr WindowHandle = Parent.Handle;
-            WindowInteropHelper iwin32Window = new WindowInteropHelper(m_WPFHostWindow);
-            iwin32Window.Owner = WindowHandle;
+            WindowInteropHelper window = new WindowInteropHelper(m_WPFHostWindow);
+            window.Owner = WindowHandle;
             m_WPFHostWindow.ShowDialog();
             base.ShowPropertyPanelRequested -= new OperationManager.ShowPropertyPanelRequestedDelegate(OperationManager_ShowPropertyPanelRequested);
             GetRepository();
@@ -257,8 +257,8 @@ namespace AutoMate.WFD.Managers
         {
             thePanel.BindData();
 
-            (thePanel as PropertyDetailUCBase).UpdateClicked += new PropertyDetailUCBase.UpdateClickedDelegate(PropertyDetailUCBase_UpdateClicked1);
-            (thePanel as PropertyDetailUCBase).CancelClicked += new PropertyDetailUCBase.CancelClickedDelegate(PropertyDetailUCBase_CancelClicked1);
+            (thePanel as PropertyDetailUCBase).UpdateClicked += new PropertyDetailUCBase.UpdateClickedDelegate(DetailPage_UpdateClicked);
+            (thePanel as PropertyDetailUCBase).CancelClicked += new PropertyDetailUCBase.CancelClickedDelegate(DetailPage_CancelClicked);
 
             m_WPFHostWindow.ShowDetailPage(thePanel);
         }
@@ -266,11 +266,11 @@ namespace AutoMate.WFD.Managers
         {
             RaiseConstructEditRequested();
         }
-        private void PropertyDetailUCBase_UpdateClicked1()
+        private void DetailPage_UpdateClicked()
         {
             m_CloseWPFHostWindow = false;
         }
-        private void PropertyDetailUCBase_CancelClicked1()
+        private void DetailPage_CancelClicked()
         {
             m_CloseWPFHostWindow = false;
         }
@@ -764,7 +764,7 @@ namespace AutoMate.WFD.Managers
         }
         #endregion
 
-        #region ... Form
+        #region Expression Builder
         public string ShowExpressionBuilder(string Expression, Form ParentForm)
         {
             return null;
@@ -802,11 +802,11 @@ namespace AutoMate.WFD.Managers
 
             base.CurrentConstruct = null;
 
-            long ticksSince12AM = new DateTime(2010, 1, 1).Ticks;
+            long ticksAt2010 = new DateTime(2010, 1, 1).Ticks;
             string taskPath = InfoManager.GetUsersTempPath();
-            string firstFolder = string.Format("{0}", DateTime.Now.Ticks - ticksSince12AM);
+            string firstFolder = string.Format("{0}", DateTime.Now.Ticks - ticksAt2010);
             while (Directory.Exists(Path.Combine(taskPath, firstFolder)))
-                firstFolder = string.Format("{0}", DateTime.Now.Ticks - ticksSince12AM);
+                firstFolder = string.Format("{0}", DateTime.Now.Ticks - ticksAt2010);
             taskPath = Path.Combine(taskPath, firstFolder);
             Directory.CreateDirectory(taskPath);
 
@@ -815,29 +815,29 @@ namespace AutoMate.WFD.Managers
             AgentPropertiesConstruct properties = (AgentPropertiesConstruct)base.CurrentConstruct;
             AddCredentials(properties);
             TransportHelper.SecureAgentPropertiesContructForRuntime(properties, false);
-            string filename = Path.Combine(taskPath, "Agent Properties.xml");
+            string agentPropertiesFilename = Path.Combine(taskPath, "Agent Properties.xml");
             string xml = properties.SerializeToXml();
-            FileUtilities.WriteAllText(filename, xml);
+            FileUtilities.WriteAllText(agentPropertiesFilename, xml);
 
-            string filename2 = Path.Combine(taskPath, "Shared Variables.txt");
-            string content = string.Empty;
+            string variablesFilename = Path.Combine(taskPath, "Shared Variables.txt");
+            string sharedVariables = string.Empty;
 
             foreach (VariableConstruct variable in m_CurrentWorkflow.Variables)
             {
                 string item = string.Empty;
                 item = string.Format("{0}||{1}||{2}||{3}||{4}||{5}\r\n", variable.Name, variable.DataType, variable.VariableType, variable.InitalValue, variable.CurrentValue, variable.Description);
-                content += item;
+                sharedVariables += item;
             }
 
 
-            FileUtilities.WriteAllText(filename2, content);
+            FileUtilities.WriteAllText(variablesFilename, sharedVariables);
 
             string firstFolderName = firstFolder;
-            string filename3 = Path.Combine(taskPath, "MetaData.txt");
-            string content3 = string.Format("{0}\n{1}\n{2}", TaskID, WorkflowItemID, IsNew.ToString());
-            FileUtilities.WriteAllText(filename3, content3);
+            string metaDataFilename = Path.Combine(taskPath, "MetaData.txt");
+            string metaData = string.Format("{0}\n{1}\n{2}", TaskID, WorkflowItemID, IsNew.ToString());
+            FileUtilities.WriteAllText(metaDataFilename, metaData);
 
-            OpenTaskBuilderPart1(TaskID, TaskID,filename,filename2, IsNew);
+            OpenTaskBuilderPart1(TaskID, TaskID,agentPropertiesFilename,variablesFilename, IsNew);
          }
         #endregion
 
@@ -1417,7 +1417,7 @@ namespace AutoMate.WFD.Managers
         public void InitWorkflow(WorkFlowConstruct theWorkflow, string xml)
         {
 
-            Task asyncTask1 = Task.Factory.StartNew(() =>
+            Task storeOriginalTask = Task.Factory.StartNew(() =>
                 {
                     if (String.IsNullOrEmpty(xml))
                         xml = theWorkflow.SerializeToXml();
@@ -1435,7 +1435,7 @@ namespace AutoMate.WFD.Managers
             );
 
             // Get the default agent properties for this job so it can be used during design time testing
-            Task asyncTask2 = Task.Factory.StartNew(() =>
+            Task defaultAgentTask = Task.Factory.StartNew(() =>
                 {
                     CurrentConstruct = null;
                     base.FetchConstructProperties(ConstructType.WFDProperties, "{F910794D-0969-409d-9096-BB9A5BF3D5FE}", theWorkflow.ID, string.Empty, string.Empty, null);
@@ -1460,15 +1460,15 @@ namespace AutoMate.WFD.Managers
             );
 
             // Load the stored breakpoints of the workflow.
-            Task asyncTask3 = Task.Factory.StartNew(() =>
+            Task breakpointsTask = Task.Factory.StartNew(() =>
                 {
                     LoadBreakpoints(theWorkflow.ID);
                 }
             );
 
-            asyncTask1.Wait();
-            asyncTask2.Wait();
-            asyncTask3.Wait();
+            storeOriginalTask.Wait();
+            defaultAgentTask.Wait();
+            breakpointsTask.Wait();
         }
 
         #region Pause, Resume, Stop Workflow
@@ -1847,23 +1847,23 @@ namespace AutoMate.WFD.Managers
         #region UpdateLoggingSubscriptions Methods
         public void UpdateLoggingSubscriptions()
         {
-            ModifyEventSubscriptionRequestMessage request3 = new ModifyEventSubscriptionRequestMessage();
-            request3.EventType = EventTypes.Diagnostics;
-            request3.SubscriptionType = EventSubscriptionTypes.Subscribe;
-            this.RecordSentMessage(request3);
-            m_ManagementProxy.ModifyEventSubscriptionRequestAsync(request3, m_SessionID);
+            ModifyEventSubscriptionRequestMessage diagnosticsRequest = new ModifyEventSubscriptionRequestMessage();
+            diagnosticsRequest.EventType = EventTypes.Diagnostics;
+            diagnosticsRequest.SubscriptionType = EventSubscriptionTypes.Subscribe;
+            this.RecordSentMessage(diagnosticsRequest);
+            m_ManagementProxy.ModifyEventSubscriptionRequestAsync(diagnosticsRequest, m_SessionID);
 
-            ModifyEventSubscriptionRequestMessage request4 = new ModifyEventSubscriptionRequestMessage();
-            request4.EventType = EventTypes.WorkflowItems;
-            request4.SubscriptionType = EventSubscriptionTypes.Subscribe;
-            this.RecordSentMessage(request4);
-            m_ManagementProxy.ModifyEventSubscriptionRequestAsync(request4, m_SessionID);
+            ModifyEventSubscriptionRequestMessage workflowItemsRequest = new ModifyEventSubscriptionRequestMessage();
+            workflowItemsRequest.EventType = EventTypes.WorkflowItems;
+            workflowItemsRequest.SubscriptionType = EventSubscriptionTypes.Subscribe;
+            this.RecordSentMessage(workflowItemsRequest);
+            m_ManagementProxy.ModifyEventSubscriptionRequestAsync(workflowItemsRequest, m_SessionID);
 
-            ModifyEventSubscriptionRequestMessage request5 = new ModifyEventSubscriptionRequestMessage();
-            request5.EventType = EventTypes.Variables;
-            request5.SubscriptionType = EventSubscriptionTypes.UnsubscribeForChild;
-            this.RecordSentMessage(request5);
-            m_ManagementProxy.ModifyEventSubscriptionRequestAsync(request5, m_SessionID);
+            ModifyEventSubscriptionRequestMessage variablesRequest = new ModifyEventSubscriptionRequestMessage();
+            variablesRequest.EventType = EventTypes.Variables;
+            variablesRequest.SubscriptionType = EventSubscriptionTypes.UnsubscribeForChild;
+            this.RecordSentMessage(variablesRequest);
+            m_ManagementProxy.ModifyEventSubscriptionRequestAsync(variablesRequest, m_SessionID);
         }
         #endregion
 
