@@ -209,9 +209,8 @@ namespace AutoMate.WFD.Managers
             m_WPFHostWindow.Height = 650;
             m_WPFHostWindow.Width = 600;
             m_WPFHostWindow.Closing += new CancelEventHandler(WPFHostWindow_Closing);
-            IntPtr WindowHandle = Parent.Handle;
             WindowInteropHelper window = new WindowInteropHelper(m_WPFHostWindow);
-            window.Owner = WindowHandle;
+            window.Owner = Parent.Handle;
             m_WPFHostWindow.ShowDialog();
             base.ShowPropertyPanelRequested -= new OperationManager.ShowPropertyPanelRequestedDelegate(OperationManager_ShowPropertyPanelRequested);
             GetRepository();
@@ -238,9 +237,8 @@ namespace AutoMate.WFD.Managers
             m_WPFHostWindow.Height = 650;
             m_WPFHostWindow.Width = 600;
             m_WPFHostWindow.Closing += new CancelEventHandler(WPFHostWindow_Closing);
-            IntPtr WindowHandle = Parent.Handle;
             WindowInteropHelper window = new WindowInteropHelper(m_WPFHostWindow);
-            window.Owner = WindowHandle;
+            window.Owner = Parent.Handle;
             m_WPFHostWindow.ShowDialog();
             base.ShowPropertyPanelRequested -= new OperationManager.ShowPropertyPanelRequestedDelegate(OperationManager_ShowPropertyPanelRequested);
             GetRepository();
@@ -302,9 +300,8 @@ namespace AutoMate.WFD.Managers
             m_WPFHostWindow.Activated += new EventHandler(WPFHostWindow_Activated);
             m_WPFHostWindow.Closed += new EventHandler(WPFHostWindow_Closed);
 
-            IntPtr WindowHandle = Parent.Handle;
             WindowInteropHelper window = new WindowInteropHelper(m_WPFHostWindow);
-            window.Owner = WindowHandle;
+            window.Owner = Parent.Handle;
             m_TriggerDialogResult = DialogResult.Abort;
             m_WPFHostWindow.ShowDialog();
 
@@ -398,9 +395,8 @@ namespace AutoMate.WFD.Managers
                 m_WPFHostWindow.HideMainWindow += new PresentationWindow.HideMainWindowDelegate(WPFHostWindow_HideMainWindow);
                 m_WPFHostWindow.Activated += new EventHandler(WPFHostWindow_Activated);
 
-                IntPtr WindowHandle = Parent.Handle;
                 WindowInteropHelper window = new WindowInteropHelper(m_WPFHostWindow);
-                window.Owner = WindowHandle;
+                window.Owner = Parent.Handle;
                 m_WPFHostWindow.ShowDialog();
             }
         }
@@ -475,9 +471,8 @@ namespace AutoMate.WFD.Managers
             m_WPFHostWindow.MaxHeight = Parent.Height;
             m_WPFHostWindow.Width = 600;
 
-            IntPtr WindowHandle = Parent.Handle;
             WindowInteropHelper window = new WindowInteropHelper(m_WPFHostWindow);
-            window.Owner = WindowHandle;
+            window.Owner = Parent.Handle;
             m_ProcessDialogResult = DialogResult.Cancel;
             m_WPFHostWindow.ShowDialog();
 
@@ -537,9 +532,8 @@ namespace AutoMate.WFD.Managers
                 m_WPFHostWindow.MaxHeight = Parent.Height;
                 m_WPFHostWindow.Width = 600;
 
-                IntPtr WindowHandle = Parent.Handle;
                 WindowInteropHelper window = new WindowInteropHelper(m_WPFHostWindow);
-                window.Owner = WindowHandle;
+                window.Owner = Parent.Handle;
                 m_WPFHostWindow.ShowDialog();
             }
         }
@@ -563,9 +557,8 @@ namespace AutoMate.WFD.Managers
             m_WPFHostWindow.ResizeMode = ResizeMode.NoResize;
             m_WPFHostWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
 
-            IntPtr WindowHandle = Parent.Handle;
             WindowInteropHelper window = new WindowInteropHelper(m_WPFHostWindow);
-            window.Owner = WindowHandle;
+            window.Owner = Parent.Handle;
             m_WPFHostWindow.ShowDialog();
         }
         #endregion
@@ -824,15 +817,12 @@ namespace AutoMate.WFD.Managers
 
             foreach (VariableConstruct variable in m_CurrentWorkflow.Variables)
             {
-                string item = string.Empty;
-                item = string.Format("{0}||{1}||{2}||{3}||{4}||{5}\r\n", variable.Name, variable.DataType, variable.VariableType, variable.InitalValue, variable.CurrentValue, variable.Description);
-                sharedVariables += item;
+                sharedVariables += string.Format("{0}||{1}||{2}||{3}||{4}||{5}\r\n", variable.Name, variable.DataType, variable.VariableType, variable.InitalValue, variable.CurrentValue, variable.Description);
             }
 
 
             FileUtilities.WriteAllText(variablesFilename, sharedVariables);
 
-            string firstFolderName = firstFolder;
             string metaDataFilename = Path.Combine(taskPath, "MetaData.txt");
             string metaData = string.Format("{0}\n{1}\n{2}", TaskID, WorkflowItemID, IsNew.ToString());
             FileUtilities.WriteAllText(metaDataFilename, metaData);
@@ -1823,9 +1813,7 @@ namespace AutoMate.WFD.Managers
                 item.Name = string.Empty;
 
             string originalWorkflowXml = originalCopy.SerializeToXml();
-            WorkFlowConstruct originalWorkflow = m_OriginalWorkflow[theWorkflow.ID];
             string workflowXml = copy.SerializeToXml();
-            WorkFlowConstruct loadedWorkflow = theWorkflow;
 
             if (originalWorkflowXml != workflowXml)
             {
@@ -1959,22 +1947,20 @@ namespace AutoMate.WFD.Managers
                         }
                         foreach (AutomationConstruct task in m_AddedTasks.Values)
                         {
-                            TaskConstruct theTask = (TaskConstruct)task;
                             AutomationObjectInfoConstruct theInfo = new AutomationObjectInfoConstruct();
-                            theInfo.ID = theTask.ID;
-                            theInfo.ParentID = theTask.ParentID;
-                            theInfo.Name = theTask.Name;
-                            theInfo.AutomationObjectType = theTask.Type;
+                            theInfo.ID = task.ID;
+                            theInfo.ParentID = task.ParentID;
+                            theInfo.Name = task.Name;
+                            theInfo.AutomationObjectType = task.Type;
                             m_TreeContents.Add(theInfo);
                         }
                         foreach (AutomationConstruct task in m_EditedTasks.Values)
                         {
-                            TaskConstruct theTask = (TaskConstruct)task;
                             AutomationObjectInfoConstruct theInfo = new AutomationObjectInfoConstruct();
-                            theInfo.ID = theTask.ID;
-                            theInfo.ParentID = theTask.ParentID;
-                            theInfo.Name = theTask.Name;
-                            theInfo.AutomationObjectType = theTask.Type;
+                            theInfo.ID = task.ID;
+                            theInfo.ParentID = task.ParentID;
+                            theInfo.Name = task.Name;
+                            theInfo.AutomationObjectType = task.Type;
                             m_TreeContents.Add(theInfo);
                         }
 
