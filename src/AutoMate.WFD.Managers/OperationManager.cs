@@ -194,8 +194,8 @@ namespace AutoMate.WFD.Managers
                     break;
             }
 
-            ((PropertyUCBase)thePanel).OperationManager = this;
-            ((PropertyUCBase)thePanel).ConstructEditRequested += new PropertyUCBase.ConstructEditRequestedDelegate(PropertyUCBase_ConstructEditRequested);
+            thePanel.OperationManager = this;
+            thePanel.ConstructEditRequested += new PropertyUCBase.ConstructEditRequestedDelegate(PropertyUCBase_ConstructEditRequested);
             base.ShowPropertyPanelRequested += new OperationManager.ShowPropertyPanelRequestedDelegate(OperationManager_ShowPropertyPanelRequested);
             m_WPFHostWindow = new PresentationWindow(thePanel);
 
@@ -220,12 +220,12 @@ namespace AutoMate.WFD.Managers
         {
             WorkflowItemPropertiesUC thePanel = null;
             thePanel = new WorkflowItemPropertiesUC();
-            ((PropertyUCBase)thePanel).OperationManager = this;
+            thePanel.OperationManager = this;
             thePanel.WorkflowID = m_CurrentWorkflow.ID;
 
             base.ShowPropertyPanelRequested += new OperationManager.ShowPropertyPanelRequestedDelegate(OperationManager_ShowPropertyPanelRequested);
 
-            m_WPFHostWindow = new PresentationWindow((PropertyListUCBase)thePanel);
+            m_WPFHostWindow = new PresentationWindow(thePanel);
 
             m_WPFHostWindow.Title = Resources.OPMAN_WORKFLOWITEMPROPERTIESFORMTITLE;
             m_WPFHostWindow.Background = Brushes.White;
@@ -460,7 +460,7 @@ namespace AutoMate.WFD.Managers
             theUC.CancelClicked += new PropertyDetailUCBase.CancelClickedDelegate(PropertyDetailUCBase_CancelClicked);
             theUC.UpdateClicked += new PropertyDetailUCBase.UpdateClickedDelegate(PropertyDetailUCBase_UpdateClicked);
 
-            m_WPFHostWindow = new PresentationWindow((PropertyUCBase)theUC);
+            m_WPFHostWindow = new PresentationWindow(theUC);
 
             m_WPFHostWindow.Title = Resources.OPMAN_ADDPROCESSFORMTITLE;
             m_WPFHostWindow.Background = Brushes.White;
@@ -521,7 +521,7 @@ namespace AutoMate.WFD.Managers
                 theUC.UpdateClicked += new PropertyDetailUCBase.UpdateClickedDelegate(PropertyDetailUCBase_UpdateClicked);
 
 
-                m_WPFHostWindow = new PresentationWindow((PropertyUCBase)theUC);
+                m_WPFHostWindow = new PresentationWindow(theUC);
 
                 m_WPFHostWindow.Title = Resources.OPMAN_ADDPROCESSFORMTITLE;
                 m_WPFHostWindow.Background = Brushes.White;
@@ -1689,8 +1689,8 @@ namespace AutoMate.WFD.Managers
                             {
                                 for (int i = 0; i < originalWorkflow.Items.Count; i++)
                                 {
-                                    WorkFlowItemConstruct item = (WorkFlowItemConstruct)originalWorkflow.Items[i];
-                                    WorkFlowItemConstruct item2 = (WorkFlowItemConstruct)loadedWorkflow.Items[i];
+                                    WorkFlowItemConstruct item = originalWorkflow.Items[i];
+                                    WorkFlowItemConstruct item2 = loadedWorkflow.Items[i];
                                     if ((item.ID != item2.ID) || (item.ConstructID != item2.ConstructID))
                                     {
                                         break;
@@ -1707,8 +1707,8 @@ namespace AutoMate.WFD.Managers
 
                                 for (int i = 0; i < originalWorkflow.Triggers.Count; i++)
                                 {
-                                    WorkFlowItemConstruct item = (WorkFlowItemConstruct)originalWorkflow.Triggers[i];
-                                    WorkFlowItemConstruct item2 = (WorkFlowItemConstruct)loadedWorkflow.Triggers[i];
+                                    WorkFlowItemConstruct item = originalWorkflow.Triggers[i];
+                                    WorkFlowItemConstruct item2 = loadedWorkflow.Triggers[i];
                                     if ((item.ID != item2.ID) || (item.ConstructID != item2.ConstructID))
                                     {
                                         break;
@@ -1725,8 +1725,8 @@ namespace AutoMate.WFD.Managers
 
                                 for (int i = 0; i < originalWorkflow.Links.Count; i++)
                                 {
-                                    WorkFlowLinkConstruct item = (WorkFlowLinkConstruct)originalWorkflow.Links[i];
-                                    WorkFlowLinkConstruct item2 = (WorkFlowLinkConstruct)loadedWorkflow.Links[i];
+                                    WorkFlowLinkConstruct item = originalWorkflow.Links[i];
+                                    WorkFlowLinkConstruct item2 = loadedWorkflow.Links[i];
                                     if (item.ID != item2.ID)
                                     {
                                         break;
@@ -1751,8 +1751,8 @@ namespace AutoMate.WFD.Managers
 
                                 for (int i = 0; i < originalWorkflow.Variables.Count; i++)
                                 {
-                                    VariableConstruct item = (VariableConstruct)originalWorkflow.Variables[i];
-                                    VariableConstruct item2 = (VariableConstruct)loadedWorkflow.Variables[i];
+                                    VariableConstruct item = originalWorkflow.Variables[i];
+                                    VariableConstruct item2 = loadedWorkflow.Variables[i];
                                     if (item.DataType != item2.DataType)
                                     {
                                         break;
@@ -2119,7 +2119,7 @@ namespace AutoMate.WFD.Managers
 
         #region IOperationManager Members
 
-        void Forms.IOperationManager.CreateNewTask(global::AutoMate.Constructs.v11.TaskConstruct Task)
+        void Forms.IOperationManager.CreateNewTask(TaskConstruct Task)
         {
             base.CreateNewTask(Task);
         }
