@@ -16,9 +16,9 @@ namespace AutoMate.WFD.Managers.Tests
                 List<TextBox> boxes = Harness.Find<TextBox>(form);
                 for (int i = 0; i < Texts.Length; i++)
                     boxes[i].Text = Texts[i];
-                ((Button)form.AcceptButton).PerformClick();
+                form.AcceptButton.PerformClick();
                 if (form.DialogResult == DialogResult.None)
-                    ((Button)form.CancelButton).PerformClick();
+                    form.CancelButton.PerformClick();
             });
         }
 
@@ -47,7 +47,7 @@ namespace AutoMate.WFD.Managers.Tests
                     Harness.Answer("VariableForm", delegate(Form form)
                     {
                         Harness.Find<TextBox>(form)[0].Text = refused[i, 0];
-                        ((Button)form.AcceptButton).PerformClick();
+                        form.AcceptButton.PerformClick();
                         Fill("VariableForm", refused[i, 3]);
                     });
                     Assert.Equal(DialogResult.OK, manager.ShowAddVariableForm((GlobalDataType)i));
@@ -56,7 +56,7 @@ namespace AutoMate.WFD.Managers.Tests
                     Assert.Equal(refused[i, 3], workflow.Variables[3 + i].Name);
                 }
                 VariableConstruct current = manager.CurrentVariable;
-                Harness.Answer("VariableForm", form => ((Button)form.CancelButton).PerformClick());
+                Harness.Answer("VariableForm", form => form.CancelButton.PerformClick());
                 Assert.Equal(DialogResult.Cancel, manager.ShowAddVariableForm(GlobalDataType.Variable));
                 Assert.Equal(5, workflow.Variables.Count);
                 Assert.Same(current, manager.CurrentVariable);
@@ -98,7 +98,7 @@ namespace AutoMate.WFD.Managers.Tests
                     Harness.Answer("DecisionForm", delegate(Form form)
                     {
                         Harness.Find<ComboBox>(form)[0].SelectedItem = ok ? LinkResultType.Failure : LinkResultType.Success;
-                        ((Button)(ok ? form.AcceptButton : form.CancelButton)).PerformClick();
+                        (ok ? form.AcceptButton : form.CancelButton).PerformClick();
                     });
                     harness.Manager.ShowEditDecisionForm();
                     Assert.Equal(LinkResultType.Failure, link.Result);
@@ -130,7 +130,7 @@ namespace AutoMate.WFD.Managers.Tests
                     {
                         TreeView tree = Harness.Find<TreeView>(form)[0];
                         tree.SelectedNode = tree.Nodes[0].Nodes[chosen.Index];
-                        ((Button)form.AcceptButton).PerformClick();
+                        form.AcceptButton.PerformClick();
                     });
                     Assert.Equal(DialogResult.OK, harness.Manager.ShowSelectExistingForm(items[i], root, new ImageList()));
                     Assert.Equal(expected, items[i].ConstructID);

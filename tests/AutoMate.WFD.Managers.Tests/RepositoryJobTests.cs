@@ -21,7 +21,7 @@ namespace AutoMate.WFD.Managers.Tests
                 List<string> ids = new List<string>();
                 foreach (AutomationObjectInfoConstruct info in harness.Manager.TreeContents)
                     ids.Add(info.ID);
-                Assert.Contains("{589D12C2-1282-4466-B7E3-FE547509AF31}", ids);
+                Assert.Contains(Harness.WorkflowFolderID, ids);
                 Assert.Contains(ManagementService.LocalAgentID, ids);
                 Assert.Equal(Harness.Username, harness.Manager.ActiveUser.Username);
                 Harness.WaitFor(() => harness.Server.Subscriptions.Count == 1 && new List<List<EventTypes>>(harness.Server.Subscriptions.Values)[0].Count == 2);
