@@ -221,6 +221,8 @@ namespace AutoMate.SMC.Managers
                     SecureEmailTrigger(Construct as EmailTriggerConstruct, false);
                 RecordSentMessage(request);
                 ModifyTriggerResponseMessage triggerResponse = m_ManagementProxy.ModifyTriggerRequest(request, m_SessionID);
+                if (Construct is EmailTriggerConstruct)
+                    SecureEmailTrigger(Construct as EmailTriggerConstruct, true);
                 response = triggerResponse;
                 result = triggerResponse.Trigger;
             }
@@ -302,6 +304,8 @@ namespace AutoMate.SMC.Managers
                     SecureEmailTrigger(trigger as EmailTriggerConstruct, false);
                 RecordSentMessage(request);
                 m_ManagementProxy.ModifyTriggerRequestAsync(request, m_SessionID);
+                if (trigger is EmailTriggerConstruct)
+                    SecureEmailTrigger(trigger as EmailTriggerConstruct, true);
             }
         }
         // Ciphers the trigger's password for the wire, or with Unsecure brings it back.

@@ -96,6 +96,13 @@ namespace AutoMate.VariableEngine
             properties.BaseObject = Value;
             properties.Scope = Scope;
             properties.IsForInternalUse = IsForInternalUse;
+            // A name already set in the scope takes the new value in its place.
+            for (int i = 0; i < m_Catalog.Count; i++)
+                if (m_Catalog[i].Name == Name && m_Catalog[i].Scope == Scope)
+                {
+                    m_Catalog[i] = properties;
+                    return;
+                }
             m_Catalog.Add(properties);
         }
         public List<VariableCatalogEntry> GetVariablesInScope(AutoMateVariableScopeType Scope)

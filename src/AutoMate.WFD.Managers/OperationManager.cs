@@ -849,6 +849,7 @@ namespace AutoMate.WFD.Managers
         public List<AutomationObjectInfoConstruct> CopyConstructs(List<string> IDsOfConstructsToCopy, string FolderID)
         {
             m_WaitingForCopy = true;
+            m_AutomationObjectsCopies = new List<AutomationObjectInfoConstruct>();
             CopyConstructsRequestMessage request = new CopyConstructsRequestMessage();
             request.DestFolderID = FolderID;
             request.ConstructIDs = IDsOfConstructsToCopy;

@@ -93,6 +93,9 @@ namespace AutoMate.WFD.Managers.Tests
                 List<string> box = Harness.CloseMessageBox();
                 Assert.Empty(harness.Manager.CopyConstructs(new List<string> { first.ID }, "{NO FOLDER}"));
                 Assert.Equal(Resources.OPMAN_COPYINGERRORTITLE, box[0]);
+                harness.Manager.CopyConstructs(new List<string> { first.ID }, Harness.WorkflowFolderID);
+                harness.Host.Abort();
+                Assert.Empty(harness.Manager.CopyConstructs(new List<string> { first.ID }, Harness.WorkflowFolderID));
             }
         }
 
@@ -143,6 +146,7 @@ namespace AutoMate.WFD.Managers.Tests
                 harness.Manager.CurrentTriggers = new ArrayList { trigger };
                 harness.Manager.AcceptChangesToCurrentTriggers();
                 harness.Manager.SendCurrentTriggersChanges();
+                Assert.Equal("mailpass", trigger.Password);
                 Assert.Contains(harness.Manager.TreeContents, info => info.ID == trigger.ID && info.TriggerType == TriggerType.Email);
                 Harness.WaitFor(() => harness.Server.Constructs.ContainsKey(trigger.ID));
                 Assert.NotEqual("mailpass", ((EmailTriggerConstruct)harness.Server.Constructs[trigger.ID]).Password);

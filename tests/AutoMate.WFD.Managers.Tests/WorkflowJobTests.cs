@@ -182,7 +182,9 @@ namespace AutoMate.WFD.Managers.Tests
                 // The engine brings back its own types and plain values, and refuses any other type that a string names.
                 VariableEngine.VariableEngine engine = new VariableEngine.VariableEngine(true, 1033);
                 engine.Initialize();
+                engine.SetVariable("Version", "1.0", AutoMateVariableScopeType.Workflow, false);
                 engine.SetVariable("Version", new System.Version(1, 0), AutoMateVariableScopeType.Workflow, false);
+                Assert.Single(engine.GetVariablesInScope(AutoMateVariableScopeType.Workflow));
                 string foreign = engine.SaveSharedVariablesToString();
                 Assert.Throws<SerializationException>(() => engine.LoadSharedVariablesFromString(foreign));
             }
